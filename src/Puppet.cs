@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks the pilot inside a ship's interior.
+/// </summary>
+public class Puppet : MonoBehaviour {
+}
