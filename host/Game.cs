@@ -87,7 +87,7 @@ public static class Game {
 		ship.layer = 8;
 		var control = ship.AddComponent<SpaceshipControl> ();
 		control.shipTypeName = type;
-		control.stats = new ShipStats { accRate = 20, maxSpeed = 40, minSpeed = 5, pitchRate = 3, yawRate = 3, rollRate = 3, shield = 10, hull = 20 };
+		control.stats = new ShipStats { accRate = 20, maxSpeed = 40, minSpeed = 0, pitchRate = 3, yawRate = 3, rollRate = 3, shield = 10, hull = 20 };
 		control.weaponTypes = new List<WeaponInfo> { new WeaponInfo { ammoPrefab = bolt } };
 		control.explosionPrefab = explosion;
 		var body = ship.AddComponent<Rigidbody> ();

@@ -30,9 +30,10 @@ public class BattleTests {
 		Run (1, KeyCode.R);
 		Run (2);
 		Assert.InRange (Player.Speed, Player.MaxSpeed - 0.5f, Player.MaxSpeed);
+		Player.MinSpeed = 5;
 		Run (1, KeyCode.F);
 		Run (2);
-		Assert.Equal (Player.MinSpeed, Player.Speed);
+		Assert.Equal (5, Player.Speed);
 		var target = Ship (4);
 		target.speed = 20;
 		Player.MatchSpeedWithTarget (target);
