@@ -90,9 +90,7 @@ public class BattleTests {
 	[Fact]
 	public void BoltsFlyAlongTheNoseHitOtherShipsAndExpire () {
 		Start ();
-		var enemy = Ship (4);
-		enemy.Position = Player.Position + Player.Forward * 60;
-		enemy.transform.rotation = Player.transform.rotation;
+		var enemy = EnemyAhead (60);
 		Run (0.1f, KeyCode.Space);
 		Assert.Equal (1, Bolts);
 		Run (0.5f);

@@ -11,9 +11,7 @@ public class CockpitTests {
 	[Fact]
 	public void HudMarksTheTargetTheLeadAndEachCannon () {
 		Start ();
-		var enemy = Ship (4);
-		enemy.Position = Player.Position + Player.Forward * 200;
-		enemy.transform.rotation = Player.transform.rotation;
+		var enemy = EnemyAhead (200);
 		Player.Target = enemy;
 		var indicator = Engine.Components.OfType<TargetDirectionIndicator> ().Single ();
 		foreach (var cannons in new[] { 1, 2, 4 }) {

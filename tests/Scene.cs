@@ -15,6 +15,16 @@ static class Scene {
 		return ShipManager.instance.flightGroups.SelectMany (fg => fg.members).Single (ship => ship.id == id);
 	}
 
+	/// <summary>
+	/// Red's first ship, put ahead of the player and flying the same way.
+	/// </summary>
+	public static SpaceshipControl EnemyAhead (float distance) {
+		var enemy = Ship (4);
+		enemy.Position = Player.Position + Player.Forward * distance;
+		enemy.transform.rotation = Player.transform.rotation;
+		return enemy;
+	}
+
 	public static void Run (float seconds, params KeyCode[] keys) {
 		Input.SetKeys (keys);
 		Engine.Run (seconds);

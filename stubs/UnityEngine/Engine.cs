@@ -51,7 +51,7 @@ namespace UnityEngine {
 
 		static void Each (string message) {
 			foreach (var c in Components.OfType<MonoBehaviour> ().ToList ()) {
-				if (!c.destroyed && c.started && c.enabled) {
+				if (!c.destroyed && c.started) {
 					Send (c, message);
 				}
 			}

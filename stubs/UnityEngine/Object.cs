@@ -215,10 +215,6 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Behaviour : Component {
-		public bool enabled = true;
-	}
-
 	public class Coroutine {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -234,7 +230,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class MonoBehaviour : Behaviour {
+	public class MonoBehaviour : Component {
 		internal bool started;
 
 		/// <summary>

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	public class Camera : Behaviour {
+	public class Camera : Component {
 		public float fieldOfView = 60;
 
 		public static Camera main { get { return Engine.Components.OfType<Camera> ().FirstOrDefault (); } }
@@ -65,7 +65,7 @@ namespace UnityEngine {
 		public string text;
 	}
 
-	public class AudioSource : Behaviour {
+	public class AudioSource : Component {
 		public float pitch = 1;
 	}
 
