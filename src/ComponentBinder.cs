@@ -146,8 +146,8 @@ public class ComponentBinder : MonoBehaviour
         {
             if (BindMode == BindValueMode.BindValueToString)
             {
-                // A null source value throws here, in string mode only.
-                target.Value = source.Value.ToString();
+                // A null source value is written as an empty string.
+                target.Value = Convert.ToString(source.Value);
             }
             else
             {

@@ -294,7 +294,14 @@ public class SpaceshipControl : MonoBehaviour
                 var rendererBounds = base.gameObject.GetComponentsInChildren<MeshRenderer>().Select(renderer => renderer.bounds);
                 foreach (var childBound in rendererBounds)
                 {
-                    this.bounds.Encapsulate(childBound);
+                    if (this.bounds == default(Bounds))
+                    {
+                        this.bounds = childBound;
+                    }
+                    else
+                    {
+                        this.bounds.Encapsulate(childBound);
+                    }
                 }
             }
             return bounds;

@@ -65,7 +65,7 @@ public class TargetDirectionIndicator : MonoBehaviour {
 			if (text != string.Empty) {
 				textMesh.GetComponent<Renderer>().enabled = true;
 				textMesh.text = this.text;
-				textMesh.transform.position = pivotPosition + direction * (marginFromCenter + length / 2f) + textRelativePosition;
+				textMesh.transform.localPosition = pivotPosition + direction * (marginFromCenter + length / 2f) + textRelativePosition;
 			} else {
 				textMesh.GetComponent<Renderer>().enabled = false;
 			}

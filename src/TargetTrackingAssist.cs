@@ -52,8 +52,8 @@ public class TargetTrackingAssist : MonoBehaviour {
 			// The arrow is shown only when the target is more than 30 degrees off the nose. The
 			// label shows the distance in thousands of units, for example 2500 becomes "2.50".
 			if (Vector3.Angle (Vector3.forward, relativeShipDir) > 30) {
-				targetDirectionIndicator.Direction = relativeShipDir;
 				targetDirectionIndicator.Text = string.Format ("{0:0.00}", distance / 1000f);
+				targetDirectionIndicator.Direction = relativeShipDir;
 				if (!targetDirectionIndicator.Visible) {
 					targetDirectionIndicator.Visible = true;
 				}

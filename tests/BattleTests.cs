@@ -177,6 +177,24 @@ public class BattleTests {
 	}
 
 	[Fact]
+	public void AimTorqueTapersInsideThreeMarginsAndBoundsHoldTheRenderers () {
+		Start ();
+		var self = Ship (5);
+		var task = new DestroyEnemyShipTask (new AiScheduler (self), null, Ship (7));
+		var turns = new[] { 0.9f, 0f }.Select (cosine => {
+			self.StopRotating ();
+			new AimAtDirectionAction (task, self.Forward * cosine + self.Up * Mathf.Sqrt (1 - cosine * cosine)).Perform ();
+			Engine.Frame ();
+			return self.rigidbody.angularVelocity.magnitude;
+		}).ToArray ();
+		Assert.True (turns[0] < turns[1]);
+		foreach (var renderer in self.GetComponentsInChildren<MeshRenderer> ()) {
+			renderer.bounds = new Bounds { center = renderer.transform.position, extents = new Vector3 (1, 1, 1) };
+		}
+		Assert.True (Vector3.Distance (self.Bounds.center, self.Position) < 5 && self.Bounds.extents.x < 6);
+	}
+
+	[Fact]
 	public void ActionSetKeepsHeldActionsByTypeAndPriority () {
 		Start ();
 		var task = new DestroyEnemyShipTask (new AiScheduler (Ship (5)), null, Ship (7));

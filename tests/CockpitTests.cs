@@ -29,6 +29,7 @@ public class CockpitTests {
 		var distance = Approximate.Sqrt ((enemy.Position - Player.Position).sqrMagnitude);
 		Assert.True (indicator.Visible);
 		Assert.Equal ((distance / 1000f).ToString ("0.00"), indicator.Text);
+		Assert.True (Vector3.Distance (indicator.GetComponentInChildren<TextMesh> ().transform.position, Camera.main.transform.position) < 15);
 		Assert.Empty (Draws ("lead"));
 
 		enemy.Position = Player.Position - Player.Forward * 200 + Player.Right * 50;

@@ -21,6 +21,11 @@ public class HelperTests {
 		binder.BindMode = ComponentBinder.BindValueMode.BindObjectValue;
 		Engine.Frame ();
 		Assert.Equal (9, label.length);
+		binder.source = new ComponentBinder.BindingEnd { gameObject = label.gameObject, componentName = "TargetDirectionIndicator", member = "targetShip" };
+		binder.target.member = "Text";
+		binder.BindMode = ComponentBinder.BindValueMode.BindValueToString;
+		Engine.Frame ();
+		Assert.Equal (string.Empty, label.text);
 	}
 
 	[Fact]

@@ -48,8 +48,8 @@ namespace Ai {
             }
             // Full torque is applied beyond three margins; below that, torque scales with
             // deviation. For example, with a margin of 0.05 and a deviation of 0.1, adjustment is
-            // 2.
-            var adjustment = (deviation > (3 * acceptableMargin) ? 1f : deviation / acceptableMargin);
+            // about 0.67.
+            var adjustment = (deviation > (3 * acceptableMargin) ? 1f : deviation / (3 * acceptableMargin));
             var toApply = Vector3.Cross (Self.Forward, targetDirection).normalized;
             
             // it is possible they are contrary so that the cross product is zero
@@ -172,6 +172,7 @@ namespace Ai {
         public override ActionCategory Category {get { return ActionCategory.Config; }}
         public override void Perform () {
             Self.SwitchFireMode (SpaceshipControl.FireMode.Single);
+            Completed = true;
         }
     }
     
@@ -179,6 +180,7 @@ namespace Ai {
         public ChangeWeaponToFireFull (AiTask task) : base(task) {}
         public override void Perform () {
             Self.SwitchFireMode (SpaceshipControl.FireMode.Full);
+            Completed = true;
         }
     }
 
