@@ -41,10 +41,10 @@ public class ComponentBinder : MonoBehaviour
                 if(memberInfo == null && Component != null)
                 {
                     // A public instance field takes precedence over a property of the same name.
-                    memberInfo = Component.GetType().GetField(member) as MemberInfo;
+                    memberInfo = Component.GetType().GetField(member);
                     if (memberInfo == null)
                     {
-                        memberInfo = Component.GetType().GetProperty(member) as MemberInfo;
+                        memberInfo = Component.GetType().GetProperty(member);
                     }
                 }
                 return memberInfo;

@@ -248,7 +248,7 @@ namespace Ai {
                                     RaycastHit hitInfo;
                                     // The probe reaches at least 100 units; a miss counts as 1000
                                     // so a clear path is ranked first.
-                                    var ray = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, dir, out hitInfo, Mathf.Max(100, distance), (int)shipExteriormMask);
+                                    var ray = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, dir, out hitInfo, Mathf.Max(100, distance), shipExteriormMask);
                                     Debug.DrawLine(Self.Position + Self.Center, Self.Position + Self.Center + dir * Mathf.Max(100, distance), Color.yellow);
                                     var hitDistance = ray ? hitInfo.distance : 1000f;
                                     return new {vector = a, distance = hitDistance};
@@ -367,7 +367,7 @@ namespace Ai {
 
             // Sweeps the hull along the nose for a distance equal to the speed, but never less
             // than 100, looking for other ship exteriors; own colliders are off during the cast.
-            var ray = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, Self.Forward, out hitInfo, Mathf.Max(100, Self.Speed), (int)shipExteriormMask);
+            var ray = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, Self.Forward, out hitInfo, Mathf.Max(100, Self.Speed), shipExteriormMask);
             foreach (var c in Self.colliders) {
                 c.enabled = true;
             }

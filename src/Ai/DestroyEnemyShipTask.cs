@@ -38,7 +38,7 @@ namespace Ai {
             } else {
                 actions.Add (new LookAtTargetAction (this, target));
             }
-            actions.Add (distance < range ? (AiAction)new MatchSpeedAction (this, target) : new AccelerateAction (this, 1f));
+            actions.Add (distance < range ? new MatchSpeedAction (this, target) : new AccelerateAction (this, 1f));
             actions.Add (distance < range / 2 ? new ChangeWeaponToFireFull (this) : new ChangeWeaponToFireSingle (this));
             if (distance < range && Self.GetAimDeviation () < shootDeviation) {
                 actions.Add (new ShootBlasterAction (this));
