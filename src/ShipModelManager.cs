@@ -25,16 +25,14 @@ public class ShipModelManager : MonoBehaviour {
         // Parts on inactive objects are left out, and any Renderer type counts, not only
         // MeshRenderer.
         var renderers = GetComponentsInChildren<Renderer>();
-        var parts = renderers.Select(r => r.transform);
-        return parts;
+        return renderers.Select(r => r.transform);
     }
 
     public void BlowToPieces() {
-        var groups = GetSubparts();
-        foreach (var g in groups) {
+        foreach (var part in GetSubparts()) {
             // Integer Range excludes the maximum, so each part detaches with probability one half.
             if (Random.Range(0, 2) == 0) {
-                g.transform.parent = null;
+                part.transform.parent = null;
             }
         }
     }

@@ -198,9 +198,7 @@ public class SpaceshipControl : MonoBehaviour
 		
 		// 0 when aimed exactly at the lead point, 1 at 90 degrees, 2 when the point is directly
 		// behind.
-		var deviation = (1 - Vector3.Dot(transform.forward, targetDirection));
-		
-		return deviation;
+		return 1 - Vector3.Dot(transform.forward, targetDirection);
 	}
 	
 	public Vector3 PredictTargetPosition()
@@ -216,8 +214,7 @@ public class SpaceshipControl : MonoBehaviour
 		// s, so a target at speed 20 is led by 40 units.
 		var travelTime = Mathf.Sqrt(distanceSquare) / BlasterSpeed; 
 		
-		var predictedPosition = Target.Position + Target.Forward * Target.Speed * travelTime;
-		return predictedPosition;
+		return Target.Position + Target.Forward * Target.Speed * travelTime;
 	}
 
     public int RecentHits { get { return recentHits; } set { recentHits = value; } }

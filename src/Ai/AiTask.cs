@@ -309,8 +309,7 @@ namespace Ai {
                 return;
             }
             
-            DestroyEnemyShipTask task = new DestroyEnemyShipTask (this, goal, target);
-            currentTask = task;
+            currentTask = new DestroyEnemyShipTask (this, goal, target);
         }
 
         public void Act () {
