@@ -12,7 +12,7 @@ public static class Approximate
         public float f;
 
         [FieldOffset(0)]
-        public int tmp;
+        public int i;
     }
 
     /// <summary>
@@ -22,11 +22,11 @@ public static class Approximate
     {
         if (z == 0) return 0;
         FloatIntUnion u;
-        u.tmp = 0;
+        u.i = 0;
         u.f = z;
-        u.tmp -= 1 << 23; /* Subtract 2^m. */
-        u.tmp >>= 1; /* Divide by 2. */
-        u.tmp += 1 << 29; /* Add ((b + 1) / 2) * 2^m. */
+        u.i -= 1 << 23; /* Subtract 2^m. */
+        u.i >>= 1; /* Divide by 2. */
+        u.i += 1 << 29; /* Add ((b + 1) / 2) * 2^m. */
         return u.f;
     }
 
@@ -34,10 +34,10 @@ public static class Approximate
     {
         if (z == 0) return 0;
         FloatIntUnion u;
-        u.tmp = 0;
+        u.i = 0;
         float xhalf = 0.5f * z;
         u.f = z;
-        u.tmp = 0x5f375a86 - (u.tmp >> 1);
+        u.i = 0x5f375a86 - (u.i >> 1);
         u.f = u.f * (1.5f - xhalf * u.f * u.f); // repeat this statement again for better precision
         return u.f * z;
     }

@@ -138,10 +138,10 @@ public class SpaceshipControl : MonoBehaviour
 
 	public void DoShoot()
 	{
-		var toShootArray = GetNextEmplacementsToShoot();
+		var toShoot = GetNextEmplacementsToShoot();
         // Emplacements that are not ready are skipped, but the index and the global cooldown still
         // advance below.
-        foreach (var cannon in toShootArray)
+        foreach (var cannon in toShoot)
         {
             if (cannon.IsReady)
             {

@@ -24,27 +24,27 @@ public class TargetTrackingAssist : MonoBehaviour {
 			return;
 		}
 		
-		var viewportTarget = Camera.main.WorldToScreenPoint(target.transform.position);
+		var screenTarget = Camera.main.WorldToScreenPoint(target.transform.position);
 		// The target's screen point is clamped to the screen edges so its reticle stays visible.
-		if (viewportTarget.y < 0) {
-			viewportTarget.y = 0;
+		if (screenTarget.y < 0) {
+			screenTarget.y = 0;
 		}
-		if (viewportTarget.y > Screen.height) {
-			viewportTarget.y = Screen.height;
+		if (screenTarget.y > Screen.height) {
+			screenTarget.y = Screen.height;
 		}
-		if (viewportTarget.x < 0) {
-			viewportTarget.x = 0;
+		if (screenTarget.x < 0) {
+			screenTarget.x = 0;
 		}
-		if (viewportTarget.x > Screen.width) {
-			viewportTarget.x = Screen.width;
+		if (screenTarget.x > Screen.width) {
+			screenTarget.x = Screen.width;
 		}
 		// When z is not positive the projection is mirrored, so the reticle is sent to the corner
 		// opposite to the projected point.
-		if (viewportTarget.z <= 0) { // if the ship is behind us, set it in the corner
-			viewportTarget.x = (viewportTarget.x > Screen.width / 2 ? 0 : Screen.width);
-			viewportTarget.y = (viewportTarget.y > Screen.height / 2 ? 0 : Screen.height);
+		if (screenTarget.z <= 0) { // if the ship is behind us, set it in the corner
+			screenTarget.x = (screenTarget.x > Screen.width / 2 ? 0 : Screen.width);
+			screenTarget.y = (screenTarget.y > Screen.height / 2 ? 0 : Screen.height);
 		}
-		GUI.DrawTexture (new Rect (viewportTarget.x - 16, Screen.height - viewportTarget.y - 16, 32, 32), targetTrackingReticleTexture, ScaleMode.ScaleToFit, true);
+		GUI.DrawTexture (new Rect (screenTarget.x - 16, Screen.height - screenTarget.y - 16, 32, 32), targetTrackingReticleTexture, ScaleMode.ScaleToFit, true);
 		if (targetDirectionIndicator != null) {
 			var relativeShip = target.transform.position - Self.transform.position;
 			var relativeShipDir = Self.transform.InverseTransformDirection (relativeShip);
@@ -75,10 +75,10 @@ public class TargetTrackingAssist : MonoBehaviour {
 		// A lead marker is drawn only when the target is not behind the camera and a bolt lives
 		// long enough to reach it. The lead assumes the target keeps flying straight along its
 		// forward axis.
-		if (viewportTarget.z >= 0 && blasterLifetime >= secondsBlasterReachesTarget) {
+		if (screenTarget.z >= 0 && blasterLifetime >= secondsBlasterReachesTarget) {
 			var expectedPosition = targetPos + targetForward * targetSpeed * secondsBlasterReachesTarget;
-			viewportTarget = Camera.main.WorldToScreenPoint (expectedPosition);
-			GUI.DrawTexture (new Rect (viewportTarget.x - 8, Screen.height - viewportTarget.y - 8, 16, 16), aimAssistReticleTexture, ScaleMode.ScaleToFit, true);
+			screenTarget = Camera.main.WorldToScreenPoint (expectedPosition);
+			GUI.DrawTexture (new Rect (screenTarget.x - 8, Screen.height - screenTarget.y - 8, 16, 16), aimAssistReticleTexture, ScaleMode.ScaleToFit, true);
 		}
 
 	}

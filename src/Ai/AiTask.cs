@@ -217,7 +217,7 @@ namespace Ai {
         public float lifetime;
         private float distance = 100;
         private float roll=0, pitch=0, yaw=0;
-        LayerMask shipExteriormMask;
+        LayerMask shipExteriorMask;
         Vector3[] alternatives = new [] {
             new Vector3(0, 1, 0),
             new Vector3(0, -1, 0),
@@ -227,7 +227,7 @@ namespace Ai {
         public AvoidCollisionAction (AiTask task, float timespan) : base(task) {
             lifetime = Time.fixedTime + timespan;
             distance = Self.Speed;
-            shipExteriormMask = 1 << LayerMask.NameToLayer("ShipExterior");
+            shipExteriorMask = 1 << LayerMask.NameToLayer("ShipExterior");
         }
         
         public override ActionCategory Category {get { return ActionCategory.Turning; }}
@@ -248,9 +248,9 @@ namespace Ai {
                                     RaycastHit hitInfo;
                                     // The probe reaches at least 100 units; a miss counts as 1000
                                     // so a clear path is ranked first.
-                                    var ray = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, dir, out hitInfo, Mathf.Max(100, distance), shipExteriormMask);
+                                    var hit = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, dir, out hitInfo, Mathf.Max(100, distance), shipExteriorMask);
                                     Debug.DrawLine(Self.Position + Self.Center, Self.Position + Self.Center + dir * Mathf.Max(100, distance), Color.yellow);
-                                    var hitDistance = ray ? hitInfo.distance : 1000f;
+                                    var hitDistance = hit ? hitInfo.distance : 1000f;
                                     return new {vector = a, distance = hitDistance};
                                 })
                                 .OrderByDescending(a => a.distance);
@@ -358,7 +358,7 @@ namespace Ai {
         }
 
         public void DecideDodgeCollision() {
-            var shipExteriormMask = 1 << LayerMask.NameToLayer("ShipExterior");
+            var shipExteriorMask = 1 << LayerMask.NameToLayer("ShipExterior");
             RaycastHit hitInfo;
             foreach (var c in Self.colliders) {
                 c.enabled = false;
@@ -366,13 +366,13 @@ namespace Ai {
 
             // Sweeps the hull along the nose for a distance equal to the speed, but never less
             // than 100, looking for other ship exteriors; own colliders are off during the cast.
-            var ray = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, Self.Forward, out hitInfo, Mathf.Max(100, Self.Speed), shipExteriormMask);
+            var hit = Physics.SphereCast(Self.Position + Self.Center, Self.length / 2f, Self.Forward, out hitInfo, Mathf.Max(100, Self.Speed), shipExteriorMask);
             foreach (var c in Self.colliders) {
                 c.enabled = true;
             }
             Debug.DrawLine(Self.Position + Self.Center, Self.Position + Self.Center + Self.Forward * Mathf.Max(100, Self.Speed), Color.magenta);
 
-            if (ray) {
+            if (hit) {
                 dodgeDeadline = Time.fixedTime + 1f;
 
                 // A detected obstacle sets a 1 second dodge window and queues a 1 second avoidance
