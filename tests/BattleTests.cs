@@ -49,12 +49,12 @@ public class BattleTests {
 		Run (1, KeyCode.R, KeyCode.A);
 		Assert.True (Player.selectedThrottle > 0.99f);
 		Assert.True (Player.Forward.z > 0.1f, "A yaws left");
-		Run (0.02f, KeyCode.Y);
+		Run (Time.fixedDeltaTime, KeyCode.Y);
 		Assert.Same (ShipManager.instance.GetClosestEnemyShip (Player), Player.Target);
 		var closest = Player.Target;
-		Run (0.02f, KeyCode.T);
+		Run (Time.fixedDeltaTime, KeyCode.T);
 		Assert.NotSame (closest, Player.Target);
-		Run (0.02f, KeyCode.X);
+		Run (Time.fixedDeltaTime, KeyCode.X);
 		Assert.Equal (SpaceshipControl.FireMode.Linked, Player.fireMode);
 		Player.GetComponent<PlayerShipController> ().Active = false;
 		Player.StopRotating ();
@@ -102,7 +102,7 @@ public class BattleTests {
 		var bolt = Engine.Components.OfType<BlasterMove> ().Single ().transform;
 		var start = bolt.position;
 		Run (2.9f);
-		Assert.True (Vector3.Distance (start + Player.Forward * 150 * 2.9f, bolt.position) < 2);
+		Assert.True (Vector3.Distance (start + Player.Forward * Player.BlasterSpeed * 2.9f, bolt.position) < 2);
 		Run (0.2f);
 		Assert.Equal (0, Bolts);
 	}

@@ -43,14 +43,14 @@ public class CockpitTests {
 		Start ();
 		var control = Engine.Components.OfType<ControlManager> ().Single ();
 		var ship = Player.GetComponent<PlayerShipController> ();
-		Run (0.02f, KeyCode.Backspace);
+		Run (Time.fixedDeltaTime, KeyCode.Backspace);
 		Assert.Equal (ControlManager.ControlMode.Character, control.controlMode);
 		Assert.True (control.playerPuppeteer.ControlEnabled && !ship.Active);
 		var forward = Player.Forward;
 		Run (1, KeyCode.W);
 		Assert.Equal (2, control.playerPuppeteer.transform.localPosition.z, 2);
 		Assert.True (Player.Forward == forward);
-		Run (0.02f, KeyCode.Backspace);
+		Run (Time.fixedDeltaTime, KeyCode.Backspace);
 		Assert.True (ship.Active && !control.playerPuppeteer.ControlEnabled);
 
 		Game.Build ();
@@ -65,7 +65,7 @@ public class CockpitTests {
 		var camera = Camera.main.transform;
 		Run (1);
 		Assert.True (camera.position == Player.Position && camera.forward == Player.Forward);
-		Run (0.02f, KeyCode.C);
+		Run (Time.fixedDeltaTime, KeyCode.C);
 		Assert.True (camera.position == Player.GetComponentInChildren<Puppet> ().transform.position);
 	}
 }
